@@ -739,7 +739,7 @@ namespace CyreZo
 								((WLANNetwork)networks[i]).DataEncryption = WLANDataEncr.Disable;
 							// Advances to the next unmanaged entry by the marshalled struct size,
 							// so each entry must be laid out exactly as INTEL_SCAN_LIST_ENTRY.
-							ptrListEntry = (IntPtr)((int)ptrListEntry + Marshal.SizeOf(netEntry));
+							ptrListEntry = (IntPtr)((long)ptrListEntry + Marshal.SizeOf(netEntry));
 						}// for
 					}// count
 				}// list not null
@@ -1173,6 +1173,7 @@ namespace CyreZo
 								if (device.Name.Trim().Length == 0)
 									device.Name			=	adapterEntry.szAdapterName;
 								device.DescriptiveName	=	adapterEntry.szAdapterDescription;
+								((NetworkAdapter)device).ClassGUID	=	adapterEntry.szAdapterClsguid;
 								string macAddress		=	"";
 								INTEL_CALEXICO.WLANGetMacAddr(ref macAddress);
 								((NetworkAdapter)device).MACAddress		= macAddress;
@@ -1232,7 +1233,7 @@ namespace CyreZo
 							}// if PROSET is enabled adapter
 							
 							ptrAdapterEntry	=	
-								(IntPtr)(ptrAdapterEntry.ToInt32() + size);
+								(IntPtr)(ptrAdapterEntry.ToInt64() + size);
 						}// for
 					}// if list count in not zero
 				}// if list is not null
@@ -1269,8 +1270,8 @@ namespace CyreZo
 					"CyreZo");
 				this.startThread();
 				bugHandler.TraceMessage("Beginning thread...");
-				// The thread object is created in the constructor and started here. startThread
-				// must come first, or the worker would idle in its outer wait.
+				// The thread object is created in the constructor or by CloseDevice and started
+				// here. startThread must come first, or the worker would idle in its outer wait.
 				thrdMuroc.Start();
 			
 				this.isReady        =   returnValue =   true;
@@ -1380,11 +1381,14 @@ namespace CyreZo
 			finally
 			{
                 // openCalled is reset so that a later OpenDevice goes through the full open path
-                // again.
+                // again, with a fresh poller thread and shutdown event.
                 lock (this)
                 {
                     isCriticalActRunning = false;
                     openCalled = false;
+                    thrdMuroc = new Thread(this.runMurocProcesses);
+                    thrdMuroc.IsBackground = true;
+                    shutdownDevice = new ManualResetEvent(false);
                 }
 			}
 
@@ -2381,6 +2385,8 @@ namespace CyreZo
 			}
 			finally
 			{
+				// The field that CloseDevice reads follows the result of every path.
+				this.connected = connected;
 				if(!bMultipleProfiles)
 					lock(this)
 					{

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using CyreZo.Constants;
 
 namespace CyreZo
 {
@@ -423,11 +422,11 @@ namespace CyreZo
         public static extern string GetWlanProfiles();
 
         /// <summary>
-        /// AnsiBStr passes an ANSI BSTR in and back out by ref, so the native side may replace the
-        /// string with the access point MAC.
+        /// AnsiBStrMarshaler passes an ANSI BSTR in and back out by ref, so the native side may
+        /// replace the string with the access point MAC.
         /// </summary>
         [DllImport(STR_WLAN_DLL_NAME, SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern bool GetAssociatedAP([MarshalAs(UnmanagedType.AnsiBStr)] ref string strAPMAC);
+        public static extern bool GetAssociatedAP([MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(AnsiBStrMarshaler))] ref string strAPMAC);
 
         [DllImport(STR_WLAN_DLL_NAME, SetLastError = true, CharSet = CharSet.Auto)]
         public static extern bool SetAssociatedAP([MarshalAs(UnmanagedType.LPStr)]string ProfileNameToActivate);
@@ -448,11 +447,11 @@ namespace CyreZo
         public static extern int GetRegisterStatusMuroc();
 
         /// <summary>
-        /// Declared with CharSet.Ansi while the other calls use Auto; the AnsiBStr attribute sets
-        /// the marshaling of the MAC string either way.
+        /// Declared with CharSet.Ansi while the other calls use Auto; AnsiBStrMarshaler sets the
+        /// marshaling of the MAC string either way.
         /// </summary>
         [DllImport(STR_WLAN_DLL_NAME, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool WLANGetMacAddr([MarshalAs(UnmanagedType.AnsiBStr)] ref string strMAC);
+        public static extern bool WLANGetMacAddr([MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(AnsiBStrMarshaler))] ref string strMAC);
 
         [DllImport(STR_WLAN_DLL_NAME, SetLastError = true, CharSet = CharSet.Auto)]
         public static extern bool GetPowerMode();
@@ -474,7 +473,7 @@ namespace CyreZo
         public static extern string GetProfileInformation(string ProfileName);
 
         [DllImport(INTEL_CALEXICO.STR_WLAN_DLL_NAME, SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern bool GetVersionNumber([MarshalAs(UnmanagedType.AnsiBStr)] string lpDesc, [MarshalAs(UnmanagedType.AnsiBStr)] ref string lpVersionNumber, [MarshalAs(UnmanagedType.AnsiBStr)] ref string szVendor);
+        public static extern bool GetVersionNumber([MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(AnsiBStrMarshaler))] string lpDesc, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(AnsiBStrMarshaler))] ref string lpVersionNumber, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(AnsiBStrMarshaler))] ref string szVendor);
 
         [DllImport(INTEL_CALEXICO.STR_WLAN_DLL_NAME, SetLastError = true, CharSet = CharSet.Auto)]
         public static extern bool WLANDisassociate();
