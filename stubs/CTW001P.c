@@ -630,7 +630,7 @@ BOOL StandInAdapterBssid(const char *guid, char *bssid, int32_t size)
 	struct ap *ap = associated_ap();
 
 	bssid[0] = 0;
-	if (!air.adapter || strcmp(guid ? guid : "", air.guid))
+	if (!air.adapter || strcmp(guid, air.guid))
 		return 0;
 	if (ap)
 		format_bssid(bssid, size, ap->bssid);
@@ -640,5 +640,5 @@ BOOL StandInAdapterBssid(const char *guid, char *bssid, int32_t size)
 /* For the zero-config service's stand-in: association by SSID and secret. */
 BOOL StandInAssociate(const char *ssid, const char *secret)
 {
-	return associate(ssid, 0, secret ? secret : "");
+	return associate(ssid, 0, secret);
 }
