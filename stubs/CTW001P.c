@@ -190,7 +190,6 @@ static void set_field(INTEL_WLAN_PROFILE *p, const char *assignment)
 		return;
 	for (i = 0; i < sizeof fields / sizeof fields[0]; i++) {
 		char *at = (char *)p + fields[i].offset;
-		long number = strtol(value + 1, NULL, 0);
 
 		if (strlen(fields[i].name) != (size_t)(value - assignment) ||
 		    strncmp(fields[i].name, assignment, value - assignment))
@@ -198,9 +197,9 @@ static void set_field(INTEL_WLAN_PROFILE *p, const char *assignment)
 		if (fields[i].name[0] == 's' && fields[i].name[1] == 'z')
 			copy(at, value + 1, fields[i].size);
 		else if (fields[i].size == 2)
-			*(uint16_t *)at = (uint16_t)number;
+			*(uint16_t *)at = (uint16_t)strtol(value + 1, NULL, 0);
 		else
-			*(int32_t *)at = (int32_t)number;
+			*(int32_t *)at = (int32_t)strtol(value + 1, NULL, 0);
 	}
 }
 
