@@ -301,11 +301,11 @@ static struct ap *associated_ap(void)
 	return NULL;
 }
 
+/* Associates by the air that the caller has just read. */
 static int associate(const char *ssid, int auth, const char *secret)
 {
 	int i;
 
-	read_air();
 	for (i = 0; radio_on() && i < air.naps; i++) {
 		struct ap *ap = &air.aps[i];
 
@@ -639,5 +639,6 @@ BOOL StandInAdapterBssid(const char *guid, char *bssid, int32_t size)
 /* For the zero-config service's stand-in: association by SSID and secret. */
 BOOL StandInAssociate(const char *ssid, const char *secret)
 {
+	read_air();
 	return associate(ssid, 0, secret);
 }
