@@ -194,11 +194,10 @@ namespace CyreZo
 		public int hAdapter;																// Adapter handle to use in APIs
 		
         /// <summary>
-        /// The MAC address is marshalled as a ByValTStr of six characters. A zero byte inside the
-        /// address ends the string early, and the last character slot is taken by the terminator.
+        /// The MAC address is marshalled as its six raw bytes, zero bytes included.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst=6)]
-        public string ucMacAddress;										// MAC address of adapter, this is a value parameter
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst=6)]
+        public byte[] ucMacAddress;										// MAC address of adapter, this is a value parameter
 
 		[MarshalAs(UnmanagedType.ByValTStr, SizeConst=64)]
         public string szAdapterName;										// Name of miniport adapter, NULL terminated

@@ -203,14 +203,13 @@ namespace CyreZo
 				if(key!=null)
 				{
 					bugHandler.Log(LogInfoLevel.Debug,"Retrieving Muroc installation path...","CyreZo");
-					value	=	key.GetValue("BinDir").ToString();
+					value	=	key.GetValue("BinDir", "").ToString();
 					key.Close();
 				}
 				else
 				{
 					// This fallback folder is used only when the registry key is absent. If the
-					// key exists but BinDir does not, GetValue returns null, ToString throws, and
-					// the catch leaves the method returning "".
+					// key exists but BinDir does not, the method returns "".
 					value	=	@"c:\program files\intel\wireless\bin";
 				}
 			}
@@ -444,12 +443,12 @@ namespace CyreZo
                                             if (isCurrentConnected)
                                             {
                                                 // A hibernation flag set by the host is consumed
-                                                // here. The return leaves runMurocProcesses itself,
-                                                // not just the inner loop.
+                                                // here. The continue skips only the rest of this
+                                                // pass, so polling goes on.
                                                 if (IsCallFromHibernate)
                                                 {
                                                     IsCallFromHibernate = false;
-                                                    return;
+                                                    continue;
                                                 }
 
                                                 this.onNetworkStateChanged(10603, "Signal quality dropped significantly, network unavailable.", NetworkStateType.Unavailable);
@@ -1281,6 +1280,7 @@ namespace CyreZo
 			}
 			catch(Exception exception)
 			{
+				returnValue = false;
 				bugHandler.Log(exception, "CyreZo");
 				onDeviceInitialized(10002,"Unable to open device.");
 			}
@@ -1632,7 +1632,7 @@ namespace CyreZo
 						
 							Network[] networks;
 							networks = null;
-							this.onNetworksAutoScanned(null, 11003, "Auto scanning of networks started.");
+							this.onNetworksAutoScanned(null, 11002, "Auto scanning of networks started.");
 							getAPList(ref networks,true);
 							if (networks != null)
 								this.onNetworksAutoScanned(networks, 11003, "Auto scanning of networks completed.");

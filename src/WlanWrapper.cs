@@ -463,11 +463,11 @@ namespace CyreZo
         public static extern bool GetAdapterMode();
 
         /// <summary>
-        /// The string goes in by value, so text the native side writes into the buffer is not
-        /// copied back into currentProfile.
+        /// The caller's buffer goes in and back out, so the profile name the native side writes
+        /// into it reaches currentProfile.
         /// </summary>
         [DllImport(INTEL_CALEXICO.STR_WLAN_DLL_NAME, SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern bool GetAssociatedProfile([MarshalAs(UnmanagedType.LPTStr)]string currentProfile);
+        public static extern bool GetAssociatedProfile([MarshalAs(UnmanagedType.LPTStr)]System.Text.StringBuilder currentProfile);
 
         [DllImport(INTEL_CALEXICO.STR_WLAN_DLL_NAME, SetLastError = true, CharSet = CharSet.Auto)]
         public static extern string GetProfileInformation(string ProfileName);
@@ -590,8 +590,15 @@ namespace CyreZo
             finally
             {
                 // Runs on every path, including after an open that failed, so WLANCloseDevHandle
-                // must tolerate being called with no device open.
-                WLANCloseDevHandle();
+                // must tolerate being called with no device open. Where the library is missing
+                // the close throws too; that is ignored, so false still comes back.
+                try
+                {
+                    WLANCloseDevHandle();
+                }
+                catch (Exception)
+                {
+                }
             }
 
             return success;

@@ -156,7 +156,7 @@ public class MurocPluginTests : IDisposable
 	public void OpenDeviceWithoutAnAdapterReports10002()
 	{
 		Air(Cafe);
-		plugin.OpenDevice();
+		Assert.False(plugin.OpenDevice());
 		WaitFor("DeviceInitialized", 10002);
 		Assert.False(Saw("DeviceInitialized", 10004));
 	}
@@ -389,8 +389,21 @@ public class MurocPluginTests : IDisposable
 	{
 		Open(Cafe);
 		Assert.True(plugin.Connect(Profile("Cafe", WLANAuthMode.Open, WLANDataEncr.Disable, "")));
+		WaitFor("ConnectionStateChanged", 10202);
+
+		// A signal lost while the flag is set consumes it without a disconnect, and polling goes on.
 		plugin.IsCallFromHibernate = true;
-		Assert.True(plugin.IsCallFromHibernate);
+		Air(Adapter + Cafe.Replace("-45", "-95"));
+		for (int i = 0; plugin.IsCallFromHibernate && i < 250; i++)
+			Thread.Sleep(100);
+		Assert.False(plugin.IsCallFromHibernate);
+		Assert.False(Saw("NetworkStateChanged", 10603));
+		lock (seen)
+			seen.Clear();
+		Air(Adapter + Cafe);
+		WaitFor("NetworkStateChanged", 10602);
+
+		plugin.IsCallFromHibernate = true;
 		Assert.True(plugin.SetHibernateStandByVariables());
 		Assert.Null(plugin.Selected);
 		Assert.Equal(NetworkStateType.Unavailable, plugin.ActiveState);
