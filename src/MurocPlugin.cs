@@ -999,8 +999,8 @@ namespace CyreZo
 		/// <summary>
 		/// to notify the privately defined event RadioStatusChanged
 		/// </summary>
-		/// <param name="enNewRadioStatus">New radio status (true /on,off-false)  to be notified</param>
-		private void onRadioStatusChanged(bool enNewRadioStatus)
+		/// <param name="bNewRadioStatus">New radio status (true /on,off-false)  to be notified</param>
+		private void onRadioStatusChanged(bool bNewRadioStatus)
 		{
             try
             {
@@ -1008,7 +1008,7 @@ namespace CyreZo
                 {
                     foreach (RadioStatusDelegate rsDelegate in RadioStatusChanged.GetInvocationList())
                     {
-                        rsDelegate.BeginInvoke(NetworkType.WiFi, enNewRadioStatus, null, null);
+                        rsDelegate.BeginInvoke(NetworkType.WiFi, bNewRadioStatus, null, null);
                     }
                 }
             }
@@ -1152,18 +1152,18 @@ namespace CyreZo
 								}
                                 else
                                 {
-                                    HardwareDevice newl=device;
+                                    HardwareDevice previousDevice=device;
                                     device	=	new CCXNetworkAdapter();
-                                    ((NetworkAdapter)device).ClassGUID= ((NetworkAdapter)newl).ClassGUID;
-                                    device.DescriptiveName= newl.DescriptiveName;
-                                    device.Driver= newl.Driver;
-                                    device.Firmware= newl.Firmware; 
-                                    device.IsPresent= newl.IsPresent;
-                                    ((NetworkAdapter)device).MACAddress= ((NetworkAdapter)newl).MACAddress;
-                                    device.Manufacturer= newl.Manufacturer;
-                                    device.Name= newl.Name;
-                                    device.SupportedNetworks= newl.SupportedNetworks;
-                                    ((NetworkAdapter)device).PlugNPlayID= ((NetworkAdapter)newl).PlugNPlayID;
+                                    ((NetworkAdapter)device).ClassGUID= ((NetworkAdapter)previousDevice).ClassGUID;
+                                    device.DescriptiveName= previousDevice.DescriptiveName;
+                                    device.Driver= previousDevice.Driver;
+                                    device.Firmware= previousDevice.Firmware; 
+                                    device.IsPresent= previousDevice.IsPresent;
+                                    ((NetworkAdapter)device).MACAddress= ((NetworkAdapter)previousDevice).MACAddress;
+                                    device.Manufacturer= previousDevice.Manufacturer;
+                                    device.Name= previousDevice.Name;
+                                    device.SupportedNetworks= previousDevice.SupportedNetworks;
+                                    ((NetworkAdapter)device).PlugNPlayID= ((NetworkAdapter)previousDevice).PlugNPlayID;
                                 }
 									
 
@@ -1178,11 +1178,11 @@ namespace CyreZo
 								((NetworkAdapter)device).MACAddress		= macAddress;
 								device.SupportedNetworks.setSupport(NetworkType.WiFi, true);
 
-								string version1="";
-								string version2="";
+								string driverVersion="";
+								string vendor="";
 								INTEL_CALEXICO.GetVersionNumber
-									(adapterEntry.szAdapterDescription, ref version1, ref version2);
-								device.Driver= version1;
+									(adapterEntry.szAdapterDescription, ref driverVersion, ref vendor);
+								device.Driver= driverVersion;
 								device.Manufacturer="Intel";
 
 								// get CCX information
@@ -1539,7 +1539,7 @@ namespace CyreZo
 		/// <returns></returns>
 		public bool Connect( Profile profile)
 		{
-			bool connected = false;
+			bool returnValue = false;
 			
 			INTEL_WLAN_PROFILE wlanProfile = default(INTEL_WLAN_PROFILE);
 
@@ -1637,7 +1637,7 @@ namespace CyreZo
 							if (networks != null)
 								this.onNetworksAutoScanned(networks, 11003, "Auto scanning of networks completed.");
 						
-							int nCurrentTotalWaiting = 500;
+							int nWaitInterval = 500;
 
 							// Messages are pumped for about 2 seconds while WZC settles. If the
 							// radio turns off, the method returns false and the finally still
@@ -1645,7 +1645,7 @@ namespace CyreZo
 							for (int n=0;n<2;n++)
 							{
 								if (!enabled)
-									return connected ;
+									return returnValue ;
 							
 								System.Windows.Forms.Application.DoEvents();
 							
@@ -1654,14 +1654,14 @@ namespace CyreZo
 							MACAdd = "";
 
 							if (((ProfileExtension1)(profile.Extension)).IsWindowsAuthEnabled)
-								nCurrentTotalWaiting = 1000 ;
+								nWaitInterval = 1000 ;
 						
 
 							// The access point address is polled up to 15 times: 500 ms apart (7.5
 							// s) normally, or 1000 ms apart (15 s) with Windows auth.
 							for (int k=0;k<15;k++)
 							{
-								Thread.Sleep(nCurrentTotalWaiting);
+								Thread.Sleep(nWaitInterval);
 								GetConnectedAPAddress (ref MACAdd);
 								if (MACAdd.Trim().Length!=0)
 									break;
@@ -1685,11 +1685,11 @@ namespace CyreZo
 								setCurrentNetwork(m_ConnectedMAC);
 								onConnectionStateChanged(10209,"WLAN connected.<<"+m_ConnectedMAC+">>");
 								onNetworkStateChanged(10602,"WLAN network available.",this.curNetState);
-								connected			= true;
+								returnValue			= true;
 							}
 						} 
 						
-						if (!connected)
+						if (!returnValue)
 						{
 							bugHandler.Log(LogInfoLevel.Debug, "Service stopped due to ZC Profile failed", "CyreZo");
 							ZeroConfigSettings.StopService("WZCSVC");
@@ -1697,7 +1697,7 @@ namespace CyreZo
 						}
 						// The zero-config branch always returns here, so the native driver profile
 						// below is never applied for these profiles.
-						return connected;
+						return returnValue;
 
 
 					}
@@ -2327,7 +2327,7 @@ namespace CyreZo
 									setCurrentNetwork(m_ConnectedMAC);
 									onConnectionStateChanged(10209,"WLAN associated.<<"+m_ConnectedMAC+">>");
 									onNetworkStateChanged(10602,"WLAN network available.",this.curNetState);
-									connected			= true;
+									returnValue			= true;
 								}
 							}
 							else
@@ -2386,7 +2386,7 @@ namespace CyreZo
 			finally
 			{
 				// The field that CloseDevice reads follows the result of every path.
-				this.connected = connected;
+				this.connected = returnValue;
 				if(!bMultipleProfiles)
 					lock(this)
 					{
@@ -2394,7 +2394,7 @@ namespace CyreZo
 					}
 			}
 
-			return connected;
+			return returnValue;
 		}// Connect
 
 
@@ -2415,9 +2415,9 @@ namespace CyreZo
 				strMacAddr		=	DevicesUtil.getAPMacAddress(((NetworkAdapter)this.device).ClassGUID);
                 
 			}
-			catch (Exception exponent)
+			catch (Exception exception)
 			{
-				bugHandler.Log(exponent);
+				bugHandler.Log(exception);
 				strMacAddr = "";
 			}
 		}
