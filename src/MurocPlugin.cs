@@ -660,9 +660,9 @@ namespace CyreZo
 							((WLANNetwork)networks[i]).SSID	=	netEntry.szSSID;
 							((WLANNetwork)networks[i]).Channel	=	(int)netEntry.usChannelId;
 							// A network counts as secured only if the driver marks it encrypted
-							// and bit 1 of the unicast level is clear. That same bit maps to
-							// Disable further down.
-							if (netEntry.bEncrypted && ( (netEntry.UnicastEncryptionLevel & 1L) != 1L))
+							// and the no-cipher bit of the unicast level is clear. That same bit
+							// maps to Disable further down.
+							if (netEntry.bEncrypted && ( (netEntry.UnicastEncryptionLevel & INTEL_CONSTANTS.INTEL_NO_CIPHER) != INTEL_CONSTANTS.INTEL_NO_CIPHER))
 							{
 								((WLANNetwork)networks[i]).IsSecured	=	true;
 							}
@@ -722,19 +722,19 @@ namespace CyreZo
 
 							// encryption 
 							
-							if( (netEntry.UnicastEncryptionLevel & 2L) == 2L)
+							if( (netEntry.UnicastEncryptionLevel & INTEL_CONSTANTS.INTEL_WEP40_CIPHER) == INTEL_CONSTANTS.INTEL_WEP40_CIPHER)
 								((WLANNetwork)networks[i]).DataEncryption = WLANDataEncr.WEP;
-							else if( (netEntry.UnicastEncryptionLevel & 4L) == 4L)
+							else if( (netEntry.UnicastEncryptionLevel & INTEL_CONSTANTS.INTEL_TKIP_CIPHER) == INTEL_CONSTANTS.INTEL_TKIP_CIPHER)
 								((WLANNetwork)networks[i]).DataEncryption = WLANDataEncr.TKIP;
-							else if( (netEntry.UnicastEncryptionLevel & 8L) == 8L)
+							else if( (netEntry.UnicastEncryptionLevel & INTEL_CONSTANTS.INTEL_WRAP_CIPHER) == INTEL_CONSTANTS.INTEL_WRAP_CIPHER)
 								((WLANNetwork)networks[i]).DataEncryption = WLANDataEncr.CCMP;
-							else if( (netEntry.UnicastEncryptionLevel & 16L) == 16L)
+							else if( (netEntry.UnicastEncryptionLevel & INTEL_CONSTANTS.INTEL_CCMP_CIPHER) == INTEL_CONSTANTS.INTEL_CCMP_CIPHER)
 								((WLANNetwork)networks[i]).DataEncryption = WLANDataEncr.CCMP;
-							else if( (netEntry.UnicastEncryptionLevel & 32L) == 32L)
+							else if( (netEntry.UnicastEncryptionLevel & INTEL_CONSTANTS.INTEL_WEP104_CIPHER) == INTEL_CONSTANTS.INTEL_WEP104_CIPHER)
 								((WLANNetwork)networks[i]).DataEncryption = WLANDataEncr.WEP;
-							else if( (netEntry.UnicastEncryptionLevel & 64L) == 64L)
+							else if( (netEntry.UnicastEncryptionLevel & INTEL_CONSTANTS.INTEL_CKIP_CIPHER) == INTEL_CONSTANTS.INTEL_CKIP_CIPHER)
 								((WLANNetwork)networks[i]).DataEncryption = WLANDataEncr.WEP_COMP;
-							else if( (netEntry.UnicastEncryptionLevel & 1L) == 1L)
+							else if( (netEntry.UnicastEncryptionLevel & INTEL_CONSTANTS.INTEL_NO_CIPHER) == INTEL_CONSTANTS.INTEL_NO_CIPHER)
 								((WLANNetwork)networks[i]).DataEncryption = WLANDataEncr.Disable;
 							// Advances to the next unmanaged entry by the marshalled struct size,
 							// so each entry must be laid out exactly as INTEL_SCAN_LIST_ENTRY.
@@ -1188,7 +1188,7 @@ namespace CyreZo
 								// get CCX information
 								int currentPower = 0;
 								INTEL_TX_POWER_LEVEL txPowerLevel = new INTEL_TX_POWER_LEVEL();
-								txPowerLevel.PowerLevelDbm = new int[5];
+								txPowerLevel.PowerLevelDbm = new int[INTEL_CONSTANTS.INTEL_MAX_TX_POWER_LEVEL];
 								INTEL_CCX_VERSION_NUMBER ccxVersion = new INTEL_CCX_VERSION_NUMBER();
 								if(INTEL_CALEXICO.GetCCX(ref currentPower, ref txPowerLevel, ref ccxVersion))
 								{
@@ -1749,12 +1749,12 @@ namespace CyreZo
 				if (muProfile.SecurityInformation.CiscoExtensionsEnabled)
 				{
 					// The Cisco base mask is set, then the radio and mixed-cell bits.
-					// ImportProfiles reads the 256, 512 and 128 bits back.
-					wlanProfile.dwCiscoFeatures	= 127u;
+					// ImportProfiles reads the radio, mixed-cell and CCKM bits back.
+					wlanProfile.dwCiscoFeatures	= INTEL_CONSTANTS.INTEL_CISCO_DEFAULTS;
 					if (muProfile.SecurityInformation.CiscoRadioSupport)
-						wlanProfile.dwCiscoFeatures |= 256u;
+						wlanProfile.dwCiscoFeatures |= INTEL_CONSTANTS.INTEL_CISCO_RADIO_MEASUREMENT;
 					if (muProfile.SecurityInformation.CiscoMixedCells)
-						wlanProfile.dwCiscoFeatures |= 512u;
+						wlanProfile.dwCiscoFeatures |= INTEL_CONSTANTS.INTEL_CISCO_MIXED_CELL;
 				}
 				else
 					wlanProfile.dwCiscoFeatures		=	0;
@@ -1793,7 +1793,7 @@ namespace CyreZo
 						break;
 				}
 				// default
-				wlanProfile.dwProfileType    =   (uint)0x001;
+				wlanProfile.dwProfileType    =   INTEL_CONSTANTS.PROFILE_TYPE_USERPROFILE;
 				// Key fields are filled only for a real cipher. Open or unknown algorithms carry
 				// no key.
 				if( wlanProfile.eAlgorithm != INTEL_ALGORITHM.eUnknownAlg 
@@ -1975,7 +1975,7 @@ namespace CyreZo
 							}
 
 							if (((WLANAuthenticationLEAP)muProfile.SecurityInformation.AuthenticationDetails).AllowCCKM)
-								wlanProfile.dwCiscoFeatures =  wlanProfile.dwCiscoFeatures | 128u;
+								wlanProfile.dwCiscoFeatures =  wlanProfile.dwCiscoFeatures | INTEL_CONSTANTS.INTEL_CISCO_CCKM;
 							break;
 						case WLANAuthType.MD5:
 							wlanProfile.sDot1xAlgorithm		=	INTEL_AUTH_ALG.eMd5;
@@ -2744,12 +2744,12 @@ namespace CyreZo
 					}
 					
 
-					if((objWLanProfile[i].dwCiscoFeatures & 256u) == 256u)
+					if((objWLanProfile[i].dwCiscoFeatures & INTEL_CONSTANTS.INTEL_CISCO_RADIO_MEASUREMENT) == INTEL_CONSTANTS.INTEL_CISCO_RADIO_MEASUREMENT)
 						profiles[i].SecurityInformation.CiscoRadioSupport			=	true;
 					else
 						profiles[i].SecurityInformation.CiscoRadioSupport			=	false;
 
-					if((objWLanProfile[i].dwCiscoFeatures & 512u) == 512u)
+					if((objWLanProfile[i].dwCiscoFeatures & INTEL_CONSTANTS.INTEL_CISCO_MIXED_CELL) == INTEL_CONSTANTS.INTEL_CISCO_MIXED_CELL)
 						profiles[i].SecurityInformation.CiscoMixedCells				=	true;
 					else
 						profiles[i].SecurityInformation.CiscoMixedCells				=	false;
@@ -2956,8 +2956,8 @@ namespace CyreZo
 									((WLANAuthenticationLEAP)profiles[i].SecurityInformation.AuthenticationDetails).UserCredentials.Domain	 =  objWLanProfile[i].szDomain  ;
 								}
 
-								// Bit 128 is the CCKM flag that Connect sets for LEAP.
-								if((objWLanProfile[i].dwCiscoFeatures & 128u) == 128u)
+								// The CCKM flag is the one that Connect sets for LEAP.
+								if((objWLanProfile[i].dwCiscoFeatures & INTEL_CONSTANTS.INTEL_CISCO_CCKM) == INTEL_CONSTANTS.INTEL_CISCO_CCKM)
 									((WLANAuthenticationLEAP)profiles[i].SecurityInformation.AuthenticationDetails).AllowCCKM			=	true;
 								break;
 							case INTEL_AUTH_ALG.eMd5:

@@ -356,7 +356,7 @@ namespace CyreZo
         public const uint INTEL_WEP104_CIPHER = 0x00000020;
         public const uint INTEL_CKIP_CIPHER = 0x00000040;
 
-        public const uint INTEL_MAX_TX_POWER_LEVEL = (uint)5;
+        public const uint INTEL_MAX_TX_POWER_LEVEL = 5;
 
     }
 
