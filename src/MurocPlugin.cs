@@ -650,7 +650,7 @@ namespace CyreZo
 						networks = new WLANNetwork[netlist.Count];
 
 						IntPtr ptrListEntry = netlist.network;
-						for(int i=0; i < (int)netlist.Count; i++)
+						for(int i=0; i < netlist.Count; i++)
 						{
 							INTEL_SCAN_LIST_ENTRY netEntry = 
 								(INTEL_SCAN_LIST_ENTRY) Marshal.PtrToStructure(ptrListEntry,
@@ -658,7 +658,7 @@ namespace CyreZo
 
 							networks[i]			=	new WLANNetwork();
 							((WLANNetwork)networks[i]).SSID	=	netEntry.szSSID;
-							((WLANNetwork)networks[i]).Channel	=	(int)netEntry.usChannelId;
+							((WLANNetwork)networks[i]).Channel	=	netEntry.usChannelId;
 							// A network counts as secured only if the driver marks it encrypted
 							// and the no-cipher bit of the unicast level is clear. That same bit
 							// maps to Disable further down.
@@ -765,9 +765,7 @@ namespace CyreZo
 			try
 			{
 				INTEL_TX_RX_STATS txStats = new INTEL_TX_RX_STATS();
-				bool bReturn;
-				bReturn =  INTEL_CALEXICO.GetPackets(ref txStats);
-				if (bReturn)
+				if (INTEL_CALEXICO.GetPackets(ref txStats))
 				{
 					recd		=	txStats.RxStats.dwTotalPackets;
 					sent		= 	txStats.TxStats.dwTotalPackets;
@@ -832,12 +830,10 @@ namespace CyreZo
 		private void getSignalStrength(ref SignalStrengthType enNewStrength)
 		{
 			INTEL_SIGNAL_PARAMETERS signalParams;
-			bool bResult;
 			signalParams = new INTEL_SIGNAL_PARAMETERS();
-			bResult =  INTEL_CALEXICO.GetSignalStrength(ref signalParams);
 			// On failure enNewStrength is left unchanged, so the caller sees no change and fires
 			// no event.
-			if (bResult)
+			if (INTEL_CALEXICO.GetSignalStrength(ref signalParams))
 				IntelRssiToZMRssi(signalParams,out enNewStrength);
 		}
 
@@ -1135,7 +1131,7 @@ namespace CyreZo
 					if (adapterList.Count > 0)
 					{
 						ptrAdapterEntry = adapterList.adapter;
-						for(int i=0; i< (int)adapterList.Count;i++)
+						for(int i=0; i< adapterList.Count;i++)
 						{
 							INTEL_ADAPTER_LIST_ENTRY adapterEntry =
 								(INTEL_ADAPTER_LIST_ENTRY)Marshal.PtrToStructure(
@@ -1320,15 +1316,12 @@ namespace CyreZo
 
 					// Kill the polling thread
 
-					int state=(int)thrdMuroc.ThreadState & (int)ThreadState.Running;
-					if(state == 0)
+					if((thrdMuroc.ThreadState & ThreadState.Running) == 0)
 						this.stopThread();
 					
-					int state1=(int)thrdMuroc.ThreadState & (int)ThreadState.Unstarted;
-
 					// The Unstarted flag is clear only once Start has been called, so join is
 					// skipped for a device that was never opened.
-					if(state1 != (int)ThreadState.Unstarted) //If Thread has been started
+					if((thrdMuroc.ThreadState & ThreadState.Unstarted) != ThreadState.Unstarted) //If Thread has been started
 					{
 
 						this.shutdownDevice.Set(); // raise the shutdown
@@ -2025,9 +2018,9 @@ namespace CyreZo
 							}
 							if(wlanProfile.eDot1xCredMode	==	INTEL_DOT1X_CREDENTIAL_MODE.eCredSave)
 							{
-								wlanProfile.szDot1xUsername		=	 ((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).UserCredentials.UserName;
-								wlanProfile.szDot1xPassword		=	 ((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).UserCredentials.Password;
-								wlanProfile.szDomain			=	 ((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).UserCredentials.Domain;
+								wlanProfile.szDot1xUsername		=	 ((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).UserCredentials.UserName;
+								wlanProfile.szDot1xPassword		=	 ((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).UserCredentials.Password;
+								wlanProfile.szDomain			=	 ((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).UserCredentials.Domain;
 							}
 							else
 							{
@@ -2039,10 +2032,10 @@ namespace CyreZo
 							// Client Certificate
 							adjustedCert = new ushort[100];
 
-							if(((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).ClientCertificateLength > 0 && 
-								((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).ClientCertificate != null)
+							if(((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).ClientCertificateLength > 0 && 
+								((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).ClientCertificate != null)
 							{
-								actualCert		=   ((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).ClientCertificate;
+								actualCert		=   ((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).ClientCertificate;
 								for(i=0; i<adjustedCert.Length; i++)
 								{
 									if(i < actualCert.Length)
@@ -2051,7 +2044,7 @@ namespace CyreZo
 										adjustedCert[i]	=	0;
 								}
 								wlanProfile.usDot1xClientCert	=	adjustedCert;
-								wlanProfile.dwClientCertLen		=	(uint)((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).ClientCertificateLength;
+								wlanProfile.dwClientCertLen		=	(uint)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).ClientCertificateLength;
 							}
 							else
 							{
@@ -2060,14 +2053,14 @@ namespace CyreZo
 							}
 							
 							// Roaming Within Auth Mode
-							wlanProfile.szDot1xRoamingUsername	=	 ((WLANAuthenticationTTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).RoamingUser;
+							wlanProfile.szDot1xRoamingUsername	=	 ((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).RoamingUser;
 
 							// CA certificate
 							adjustedCert = new ushort[100];
-							if(((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).CACertificateLength > 0 && 
-								((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).CACertificate != null)
+							if(((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).CACertificateLength > 0 && 
+								((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).CACertificate != null)
 							{
-								actualCert		=   ((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).CACertificate;
+								actualCert		=   ((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).CACertificate;
 								for(i=0; i<adjustedCert.Length; i++)
 								{
 									if(i < actualCert.Length)
@@ -2076,16 +2069,16 @@ namespace CyreZo
 										adjustedCert[i]	=	0;
 								}
 								wlanProfile.usDot1xCACert	=	adjustedCert;
-								wlanProfile.dwCACertLen		=	(uint)((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).CACertificateLength;
+								wlanProfile.dwCACertLen		=	(uint)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).CACertificateLength;
 							}
 							else
 							{
 								wlanProfile.usDot1xCACert	=	adjustedCert;
 								wlanProfile.dwCACertLen		=	0;
 							}
-							wlanProfile.bDot1xIntermCertAllowed=((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).IntermediateCertsAllowed;
-							wlanProfile.bDot1xSubDomainAllowed	=	((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).SubDomainAllowed;
-							wlanProfile.szDot1xServerName		=	((WLANAuthenticationTLS)((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails)).Dot1xServerName;
+							wlanProfile.bDot1xIntermCertAllowed=((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).IntermediateCertsAllowed;
+							wlanProfile.bDot1xSubDomainAllowed	=	((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).SubDomainAllowed;
+							wlanProfile.szDot1xServerName		=	((WLANAuthenticationPEAP)muProfile.SecurityInformation.AuthenticationDetails).Dot1xServerName;
 							break;
 						case WLANAuthType.TLS:
 							wlanProfile.sDot1xAlgorithm		=	INTEL_AUTH_ALG.eTls;
@@ -2192,11 +2185,11 @@ namespace CyreZo
 							}
 							if(wlanProfile.eDot1xCredMode	==	INTEL_DOT1X_CREDENTIAL_MODE.eCredSave)
 							{
-								wlanProfile.szDot1xUsername		=	 ((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).UserCredentials.UserName;
-								wlanProfile.szDot1xPassword		=	 ((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).UserCredentials.Password;
+								wlanProfile.szDot1xUsername		=	 ((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).UserCredentials.UserName;
+								wlanProfile.szDot1xPassword		=	 ((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).UserCredentials.Password;
 								
 								wlanProfile.dwDot1xPasswordBytes =	(uint)(wlanProfile.szDot1xPassword.Length);
-								wlanProfile.szDomain			=	 ((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).UserCredentials.Domain;
+								wlanProfile.szDomain			=	 ((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).UserCredentials.Domain;
 							}
 							else
 							{
@@ -2207,10 +2200,10 @@ namespace CyreZo
 
 							// Client Certificate
 							adjustedCert = new ushort[100];
-							if(((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).ClientCertificateLength > 0 && 
-								((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).ClientCertificate != null)
+							if(((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).ClientCertificateLength > 0 && 
+								((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).ClientCertificate != null)
 							{
-								actualCert		=   ((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).ClientCertificate;
+								actualCert		=   ((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).ClientCertificate;
 								for(i=0; i<adjustedCert.Length; i++)
 								{
 									if(i < actualCert.Length)
@@ -2219,7 +2212,7 @@ namespace CyreZo
 										adjustedCert[i]	=	0;
 								}
 								wlanProfile.usDot1xClientCert	=	adjustedCert;
-								wlanProfile.dwClientCertLen		=	(uint)((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).ClientCertificateLength;
+								wlanProfile.dwClientCertLen		=	(uint)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).ClientCertificateLength;
 							}
 							else
 							{
@@ -2232,10 +2225,10 @@ namespace CyreZo
 
 							// CA certificate
 							adjustedCert = new ushort[100];
-							if(((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).CACertificateLength > 0 && 
-								((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).CACertificate != null)
+							if(((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).CACertificateLength > 0 && 
+								((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).CACertificate != null)
 							{
-								actualCert		=   ((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).CACertificate;
+								actualCert		=   ((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).CACertificate;
 								for(i=0; i<adjustedCert.Length; i++)
 								{
 									if(i < actualCert.Length)
@@ -2244,16 +2237,16 @@ namespace CyreZo
 										adjustedCert[i]	=	0;
 								}
 								wlanProfile.usDot1xCACert	=	adjustedCert;
-								wlanProfile.dwCACertLen		=	(uint)((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).CACertificateLength;
+								wlanProfile.dwCACertLen		=	(uint)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).CACertificateLength;
 							}
 							else
 							{
 								wlanProfile.usDot1xCACert	=	adjustedCert;
 								wlanProfile.dwCACertLen		=	0;
 							}
-							wlanProfile.bDot1xIntermCertAllowed=((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).IntermediateCertsAllowed;
-							wlanProfile.bDot1xSubDomainAllowed	=	((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).SubDomainAllowed;
-							wlanProfile.szDot1xServerName		=	((WLANAuthenticationTLS)((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails)).Dot1xServerName;
+							wlanProfile.bDot1xIntermCertAllowed=((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).IntermediateCertsAllowed;
+							wlanProfile.bDot1xSubDomainAllowed	=	((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).SubDomainAllowed;
+							wlanProfile.szDot1xServerName		=	((WLANAuthenticationTTLS)muProfile.SecurityInformation.AuthenticationDetails).Dot1xServerName;
 							wlanProfile.bAutoProvision			=	false;
 							wlanProfile.bRateCtrlEnabled		=	true;
 							break;
@@ -2677,7 +2670,6 @@ namespace CyreZo
 		{
 			INTEL_WLAN_PROFILE[] objWLanProfile;
 			int iTotalProfile;
-			bool boReturn;
 			int i;
 
 			WLANProfile[] profiles		= null;
@@ -2687,7 +2679,7 @@ namespace CyreZo
 				iTotalProfile				= 0;
 				// The first call, with null, asks only for the count. The second fills the array.
 				// profiles is sized by the count the second call returns.
-				boReturn					= INTEL_CALEXICO.GetMurocUserProfiles(null,ref iTotalProfile);
+				INTEL_CALEXICO.GetMurocUserProfiles(null,ref iTotalProfile);
 				objWLanProfile				= new INTEL_WLAN_PROFILE[iTotalProfile];
 
 				for(i=0;i<iTotalProfile;i++)
@@ -2697,7 +2689,7 @@ namespace CyreZo
 					INTEL_CALEXICO.InitializeWlanProfile(ref objWLanProfile[i]);
 				}
 
-				boReturn					= INTEL_CALEXICO.GetMurocUserProfiles(objWLanProfile,ref iTotalProfile);
+				INTEL_CALEXICO.GetMurocUserProfiles(objWLanProfile,ref iTotalProfile);
 				profiles					= new WLANProfile[iTotalProfile];
 
 				for(i=0;i<iTotalProfile;i++)
