@@ -764,11 +764,11 @@ namespace CyreZo
 		{
 			try
 			{
-				INTEL_TX_RX_STATS txStats = new INTEL_TX_RX_STATS();
-				if (INTEL_CALEXICO.GetPackets(ref txStats))
+				INTEL_TX_RX_STATS txRxStats = new INTEL_TX_RX_STATS();
+				if (INTEL_CALEXICO.GetPackets(ref txRxStats))
 				{
-					recd		=	txStats.RxStats.dwTotalPackets;
-					sent		= 	txStats.TxStats.dwTotalPackets;
+					recd		=	txRxStats.RxStats.dwTotalPackets;
+					sent		= 	txRxStats.TxStats.dwTotalPackets;
 				}
 			}
 			catch(Exception exception)
